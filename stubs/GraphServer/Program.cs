@@ -76,7 +76,8 @@ app.MapPost("/v1.0/sites/{id}/lists", (HttpContext context, SiteStore store, str
     list["id"] = Guid.NewGuid().ToString();
     list["name"] = name.Replace(" ", "");
     list["webUrl"] = $"{ServerUrl(context)}{site.Path}/Lists/{list["name"]}";
-    list["list"] ??= new JsonObject { ["template"] = "genericList" };
+    list["list"] ??= new JsonObject();
+    list["list"]["template"] ??= "genericList";
     var columns = new JsonArray(SiteStore.SystemColumns
         .Select(c => (JsonNode)new JsonObject { ["name"] = c.Name, ["displayName"] = c.Name, [c.Facet] = new JsonObject() })
         .Concat(list["columns"]?.AsArray().Select(c => c.DeepClone()) ?? [])
@@ -91,6 +92,22 @@ app.MapPost("/v1.0/sites/{id}/lists", (HttpContext context, SiteStore store, str
         site.Lists.Add(list);
     }
     return Results.Json(list, statusCode: 201);
+});
+
+// SharePoint's site creation: a site with the request's title at its URL.
+app.MapPost("/_api/SPSiteManager/create", (SiteStore store, JsonObject body) =>
+{
+    string url = body["request"]?["Url"]?.GetValue<string>();
+    if (!Uri.TryCreate(url, UriKind.Absolute, out var siteUri))
+    {
+        return GraphError(400, "invalidRequest", "Url is not valid");
+    }
+    var site = new StoredSite { Name = body["request"]["Title"]?.GetValue<string>(), Path = siteUri.AbsolutePath.TrimEnd('/') };
+    lock (store)
+    {
+        store.Sites.Add(site);
+    }
+    return Results.Json(new { SiteId = site.Id, SiteStatus = 2, SiteUrl = url });
 });
 
 app.Run();

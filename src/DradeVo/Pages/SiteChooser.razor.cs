@@ -300,7 +300,7 @@ namespace DradeVo.Pages
             builder.OpenElement(21, "div");
             builder.AddAttribute(22, "class", "col");
 
-            // Each site row reuses sequence numbers 23 to 45. Blazor diffs the rows by position,
+            // Each site row reuses sequence numbers 23 to 49. Blazor diffs the rows by position,
             // so the numbers only need to be unique within one iteration. The click lambdas
             // capture the current spSite, and a C# foreach variable is fresh on each pass, so each
             // button acts on its own site.
@@ -339,6 +339,11 @@ namespace DradeVo.Pages
                 builder.AddAttribute(43, "class", "btn ml-2 btn-sm btn-outline-warning");
                 builder.AddAttribute(44, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => EditClicked(spSite)));
                 builder.AddContent(45, "Save");
+                builder.CloseElement();
+                builder.OpenElement(46, "button");
+                builder.AddAttribute(47, "class", "btn ml-2 btn-sm btn-outline-secondary");
+                builder.AddAttribute(48, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OpenSubsiteModal(spSite)));
+                builder.AddContent(49, "Subsite");
                 builder.CloseElement();
                 builder.CloseElement();
 
@@ -403,9 +408,10 @@ namespace DradeVo.Pages
             }
             catch (Exception ex)
             {
-                // LoadingSites is only cleared on success. After a failure the loading bar stays
-                // and the site list is not rendered; the error shows above it.
+                // LoadingSites is cleared on failure too. The site list is not rendered; the error
+                // shows in its place.
                 ErrorMessage = "Error: " + ex.Message;
+                LoadingSites = false;
             }
         }
 
@@ -463,6 +469,22 @@ namespace DradeVo.Pages
                 return;
             }
 
+            CreatingSiteCollection = true;
+            StateHasChanged();
+
+            try
+            {
+                await SendCreateSiteRequest(SiteCollectionName, RootSite.WebUrl + "/sites/" + SiteCollectionName);
+            }
+            catch (Exception ex)
+            {
+                ErrorMessage = "Error creating site: " + ex.Message;
+            }
+            finally
+            {
+                CreatingSiteCollection = false;
+                StateHasChanged();
+            }
         }
 
         protected async Task CreateSite()
@@ -480,9 +502,11 @@ namespace DradeVo.Pages
 
             try
             {
-
-
-
+                await SendCreateSiteRequest(SiteName, RootSite.WebUrl + "/" + SiteName);
+            }
+            catch (Exception ex)
+            {
+                ErrorMessage = "Error creating site: " + ex.Message;
             }
             finally
             {
@@ -511,7 +535,7 @@ namespace DradeVo.Pages
             try
             {
                 //Create a request message, with request uri...
-                string uri = "https://graph.microsoft.com/v1.0/sites/" + x.Id + "/lists?$select=id,name,webUrl,displayName";
+                string uri = _graphClient.BaseUrl + "/sites/" + x.Id + "/lists?$select=id,name,webUrl,displayName";
 
                 using (var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri))
                 {
@@ -522,41 +546,7 @@ namespace DradeVo.Pages
                     var responseMessage = await _http.SendAsync(requestMessage);
                 }
 
-                string moveuri = "https://tenant.example/_api/SPSiteManager/create";
-
-                //https://docs.microsoft.com/en-us/dotnet/api/microsoft.sharepoint.administration.ispsitemanagerservice.create?redirectedfrom=MSDN&view=sharepoint-pnp
-
-                string data = "\"request\": {" +
-                    "    \"Title\": \"Communication Site 1\"," +
-                    "    \"Url\":\"https://tenant.example/sites/commsite1\"," +
-                    "    \"Lcid\": 1033," +
-                    "    \"ShareByEmailEnabled\":false," +
-                    "    \"Classification\":\"Low Business Impact\"," +
-                    "    \"Description\":\"Description\"," +
-                    "    \"WebTemplate\":\"SITEPAGEPUBLISHING#0\"," +
-                    "    \"SiteDesignId\":\"6142d2a0-63a5-4ba0-aede-d9fefca2c767\"," +
-                    "    \"Owner\":\"owner@tenant.example\" " +
-                 " }";
-
-
-                using (var requestMessage = new HttpRequestMessage(HttpMethod.Post, moveuri))
-                {
-                    //Authenticate the request:
-                    await _graphClient.AuthenticationProvider.AuthenticateRequestAsync(requestMessage);
-
-                    //Use a StringContent for the message
-                    using (var stringContent = new StringContent(data, Encoding.UTF8, "application/json"))
-                    {
-                        //Put it in the message object
-                        requestMessage.Content = stringContent;
-
-                        //Send it
-                        using (var response = await _http.SendAsync(requestMessage, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false))
-                        {
-                            await response.Content.ReadAsStringAsync();
-                        }
-                    }
-                }
+                await SendCreateSiteRequest(SubsiteName, SiteRootForSubsite.WebUrl + "/" + SubsiteName);
             }
             catch (Exception ex)
             {
@@ -568,6 +558,49 @@ namespace DradeVo.Pages
             {
                 CreatingSubsite = false;
                 StateHasChanged();
+            }
+        }
+
+        /// <summary>
+        /// Sends SharePoint's SPSiteManager/create request to the root site for a site with this
+        /// title at this URL.
+        /// </summary>
+        private async Task SendCreateSiteRequest(string title, string url)
+        {
+            string moveuri = RootSite.WebUrl + "/_api/SPSiteManager/create";
+
+            //https://docs.microsoft.com/en-us/dotnet/api/microsoft.sharepoint.administration.ispsitemanagerservice.create?redirectedfrom=MSDN&view=sharepoint-pnp
+
+            string data = "{\"request\": {" +
+                "    \"Title\": " + JsonSerializer.Serialize(title) + "," +
+                "    \"Url\":" + JsonSerializer.Serialize(url) + "," +
+                "    \"Lcid\": 1033," +
+                "    \"ShareByEmailEnabled\":false," +
+                "    \"Classification\":\"Low Business Impact\"," +
+                "    \"Description\":\"Description\"," +
+                "    \"WebTemplate\":\"SITEPAGEPUBLISHING#0\"," +
+                "    \"SiteDesignId\":\"6142d2a0-63a5-4ba0-aede-d9fefca2c767\"," +
+                "    \"Owner\":\"owner@tenant.example\" " +
+             " }}";
+
+
+            using (var requestMessage = new HttpRequestMessage(HttpMethod.Post, moveuri))
+            {
+                //Authenticate the request:
+                await _graphClient.AuthenticationProvider.AuthenticateRequestAsync(requestMessage);
+
+                //Use a StringContent for the message
+                using (var stringContent = new StringContent(data, Encoding.UTF8, "application/json"))
+                {
+                    //Put it in the message object
+                    requestMessage.Content = stringContent;
+
+                    //Send it
+                    using (var response = await _http.SendAsync(requestMessage, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false))
+                    {
+                        await response.Content.ReadAsStringAsync();
+                    }
+                }
             }
         }
 
