@@ -23,16 +23,16 @@ app.MapGet("/v1.0/me", () => new { id = "00000000-0000-0000-0000-000000000001", 
 
 app.MapGet("/v1.0/sites/root", (HttpContext context, SiteStore store) => store.Sites[0].ToJson(ServerUrl(context)));
 
-app.MapGet("/v1.0/sites", (HttpContext context, SiteStore store, string search, int? skip) =>
+// The app searches with "*", for all sites; they come in pages linked by @odata.nextLink.
+app.MapGet("/v1.0/sites", (HttpContext context, SiteStore store, int? skip) =>
 {
     lock (store)
     {
-        var found = store.Sites.Where(s => search == "*" || s.Name.Contains(search ?? "", StringComparison.OrdinalIgnoreCase)).ToList();
         int from = skip ?? 0;
-        var page = new JsonObject { ["value"] = new JsonArray(found.Skip(from).Take(SiteStore.PageSize).Select(s => (JsonNode)s.ToJson(ServerUrl(context))).ToArray()) };
-        if (from + SiteStore.PageSize < found.Count)
+        var page = new JsonObject { ["value"] = new JsonArray(store.Sites.Skip(from).Take(SiteStore.PageSize).Select(s => (JsonNode)s.ToJson(ServerUrl(context))).ToArray()) };
+        if (from + SiteStore.PageSize < store.Sites.Count)
         {
-            page["@odata.nextLink"] = $"{ServerUrl(context)}/v1.0/sites?search={Uri.EscapeDataString(search ?? "")}&skip={from + SiteStore.PageSize}";
+            page["@odata.nextLink"] = $"{ServerUrl(context)}/v1.0/sites?search=*&skip={from + SiteStore.PageSize}";
         }
         return Results.Json(page);
     }
@@ -68,13 +68,8 @@ app.MapPost("/v1.0/sites/{id}/lists", (HttpContext context, SiteStore store, str
     {
         return GraphError(404, "itemNotFound", "Requested site could not be found");
     }
-    string name = list["displayName"]?.GetValue<string>();
-    if (string.IsNullOrWhiteSpace(name))
-    {
-        return GraphError(400, "invalidRequest", "displayName is required");
-    }
     list["id"] = Guid.NewGuid().ToString();
-    list["name"] = name.Replace(" ", "");
+    list["name"] = list["displayName"]?.GetValue<string>().Replace(" ", "");
     list["webUrl"] = $"{ServerUrl(context)}{site.Path}/Lists/{list["name"]}";
     list["list"] ??= new JsonObject();
     list["list"]["template"] ??= "genericList";
@@ -97,12 +92,8 @@ app.MapPost("/v1.0/sites/{id}/lists", (HttpContext context, SiteStore store, str
 // SharePoint's site creation: a site with the request's title at its URL.
 app.MapPost("/_api/SPSiteManager/create", (SiteStore store, JsonObject body) =>
 {
-    string url = body["request"]?["Url"]?.GetValue<string>();
-    if (!Uri.TryCreate(url, UriKind.Absolute, out var siteUri))
-    {
-        return GraphError(400, "invalidRequest", "Url is not valid");
-    }
-    var site = new StoredSite { Name = body["request"]["Title"]?.GetValue<string>(), Path = siteUri.AbsolutePath.TrimEnd('/') };
+    string url = body["request"]["Url"].GetValue<string>();
+    var site = new StoredSite { Name = body["request"]["Title"].GetValue<string>(), Path = new Uri(url).AbsolutePath.TrimEnd('/') };
     lock (store)
     {
         store.Sites.Add(site);

@@ -94,9 +94,9 @@ namespace Microsoft.Graph
         }
     }
 
-    public class EntityRequestBuilder<T>
+    public abstract class RequestBuilder
     {
-        internal EntityRequestBuilder(GraphServiceClient client, string url)
+        internal RequestBuilder(GraphServiceClient client, string url)
         {
             Client = client;
             Url = url;
@@ -104,6 +104,13 @@ namespace Microsoft.Graph
 
         internal GraphServiceClient Client { get; }
         internal string Url { get; }
+    }
+
+    public class EntityRequestBuilder<T> : RequestBuilder
+    {
+        internal EntityRequestBuilder(GraphServiceClient client, string url) : base(client, url)
+        {
+        }
 
         public EntityRequest<T> Request() => new(Client, Url);
     }
@@ -122,16 +129,11 @@ namespace Microsoft.Graph
         public Task<T> GetAsync() => _client.SendAsync<T>(HttpMethod.Get, _url);
     }
 
-    public class CollectionRequestBuilder<T>
+    public class CollectionRequestBuilder<T> : RequestBuilder
     {
-        internal CollectionRequestBuilder(GraphServiceClient client, string url)
+        internal CollectionRequestBuilder(GraphServiceClient client, string url) : base(client, url)
         {
-            Client = client;
-            Url = url;
         }
-
-        internal GraphServiceClient Client { get; }
-        internal string Url { get; }
 
         public CollectionRequest<T> Request(IEnumerable<QueryOption> options = null) => new(Client, Url, options);
     }
