@@ -8,7 +8,7 @@ namespace TBC.Shared
     {
         public static SharePointColumn ProcessTextColumn(ColumnDefinition column) => Process(column, new ColumnDefinition { Text = column.Text });
 
-        public static SharePointColumn ProcessMultiLineColumn(ColumnDefinition column) => Process(column, new ColumnDefinition { Text = column.Text });
+        public static SharePointColumn ProcessMultiLineColumn(ColumnDefinition column) => ProcessTextColumn(column);
 
         public static SharePointColumn ProcessNumberColumn(ColumnDefinition column) => Process(column, new ColumnDefinition { Number = column.Number });
 
