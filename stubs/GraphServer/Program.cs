@@ -89,13 +89,17 @@ app.MapPost("/v1.0/sites/{id}/lists", (HttpContext context, SiteStore store, str
     return Results.Json(list, statusCode: 201);
 });
 
-// SharePoint's site creation: a site with the request's title at its URL.
+// SharePoint's site creation: a site with the request's title at its URL, unless that URL is taken.
 app.MapPost("/_api/SPSiteManager/create", (SiteStore store, JsonObject body) =>
 {
     string url = body["request"]["Url"].GetValue<string>();
     var site = new StoredSite { Name = body["request"]["Title"].GetValue<string>(), Path = new Uri(url).AbsolutePath.TrimEnd('/') };
     lock (store)
     {
+        if (store.Sites.Any(s => s.Path == site.Path))
+        {
+            return GraphError(409, "siteAlreadyExists", "A site already exists at " + url);
+        }
         store.Sites.Add(site);
     }
     return Results.Json(new { SiteId = site.Id, SiteStatus = 2, SiteUrl = url });

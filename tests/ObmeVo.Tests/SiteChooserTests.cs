@@ -94,14 +94,17 @@ public class SiteChooserTests : AppTestContext
     }
 
     [Fact]
-    public async Task CreateWithABlankNameShowsItsMessageAndAddsNothing()
+    public async Task CreateWithABlankOrTakenNameShowsItsMessageAndAddsNothing()
     {
-        var cut = RenderLoaded(1);
+        AddSite("crm", "/sites/crm");
+        var cut = RenderLoaded(2);
 
         await cut.InvokeAsync(() => cut.Find("#siteCollectionModal .btn-primary").ClickAsync(new MouseEventArgs()));
-
         Assert.Equal("Requires site collection name", cut.Find(".alert").TextContent);
-        Assert.Single(Store.Sites);
+
+        await Create(cut, "#siteCollectionModal", "crm");
+        Assert.StartsWith("Error creating site: 409 Conflict", cut.Find(".alert").TextContent);
+        Assert.Equal(2, Store.Sites.Count);
     }
 
     private IRenderedComponent<SiteChooser> RenderLoaded(int siteCount)

@@ -408,9 +408,10 @@ namespace DradeVo.Pages
             }
             catch (Exception ex)
             {
-                // LoadingSites is cleared on failure too. The site list is not rendered; the error
-                // shows in its place.
+                // LoadingSites is cleared on failure too. The site list is not rendered, even when
+                // an earlier page of sites had loaded; the error shows in its place.
                 ErrorMessage = "Error: " + ex.Message;
+                MySites = null;
                 LoadingSites = false;
             }
         }
@@ -563,7 +564,7 @@ namespace DradeVo.Pages
 
         /// <summary>
         /// Sends SharePoint's SPSiteManager/create request to the root site for a site with this
-        /// title at this URL.
+        /// title at this URL. An error status throws, with the status and SharePoint's answer.
         /// </summary>
         private async Task SendCreateSiteRequest(string title, string url)
         {
@@ -598,7 +599,11 @@ namespace DradeVo.Pages
                     //Send it
                     using (var response = await _http.SendAsync(requestMessage, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false))
                     {
-                        await response.Content.ReadAsStringAsync();
+                        string body = await response.Content.ReadAsStringAsync();
+                        if (!response.IsSuccessStatusCode)
+                        {
+                            throw new HttpRequestException($"{(int)response.StatusCode} {response.ReasonPhrase}: {body}");
+                        }
                     }
                 }
             }
