@@ -450,11 +450,11 @@ namespace DradeVo.Pages
                 // sorted by Name. An empty query shows MySites in the order Graph returned them,
                 // unsorted. If nothing matches, the branch below leaves MySitesSearch as it was,
                 // so the previous results stay on screen rather than an empty list.
-                List<Microsoft.Graph.Site> qMySitesSearch = MySites.Where(x => x.WebUrl.ToLower().IndexOf(evt.Value.ToString().ToLower(), StringComparison.Ordinal) >= 0).OrderBy(x => x.Name).ToList();
+                List<Microsoft.Graph.Site> matchingSites = MySites.Where(x => x.WebUrl.ToLower().IndexOf(evt.Value.ToString().ToLower(), StringComparison.Ordinal) >= 0).OrderBy(x => x.Name).ToList();
 
-                if (qMySitesSearch.Count > 0)
+                if (matchingSites.Count > 0)
                 {
-                    MySitesSearch = qMySitesSearch;
+                    MySitesSearch = matchingSites;
                 }
             }
 
@@ -568,7 +568,7 @@ namespace DradeVo.Pages
         /// </summary>
         private async Task SendCreateSiteRequest(string title, string url)
         {
-            string moveuri = RootSite.WebUrl + "/_api/SPSiteManager/create";
+            string createUri = RootSite.WebUrl + "/_api/SPSiteManager/create";
 
             //https://docs.microsoft.com/en-us/dotnet/api/microsoft.sharepoint.administration.ispsitemanagerservice.create?redirectedfrom=MSDN&view=sharepoint-pnp
 
@@ -585,7 +585,7 @@ namespace DradeVo.Pages
              " }}";
 
 
-            using (var requestMessage = new HttpRequestMessage(HttpMethod.Post, moveuri))
+            using (var requestMessage = new HttpRequestMessage(HttpMethod.Post, createUri))
             {
                 //Authenticate the request:
                 await _graphClient.AuthenticationProvider.AuthenticateRequestAsync(requestMessage);
