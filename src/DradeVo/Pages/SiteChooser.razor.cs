@@ -530,13 +530,10 @@ namespace DradeVo.Pages
             CreatingSubsite = true;
             StateHasChanged();
 
-            var x = new Microsoft.Graph.ItemReference();
-            x.Id = SiteRootForSubsite.Id;
-
             try
             {
                 //Create a request message, with request uri...
-                string uri = _graphClient.BaseUrl + "/sites/" + x.Id + "/lists?$select=id,name,webUrl,displayName";
+                string uri = _graphClient.BaseUrl + "/sites/" + SiteRootForSubsite.Id + "/lists?$select=id,name,webUrl,displayName";
 
                 using (var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri))
                 {
@@ -544,7 +541,7 @@ namespace DradeVo.Pages
                     await _graphClient.AuthenticationProvider.AuthenticateRequestAsync(requestMessage);
 
                     //Send it
-                    var responseMessage = await _http.SendAsync(requestMessage);
+                    await _http.SendAsync(requestMessage);
                 }
 
                 await SendCreateSiteRequest(SubsiteName, SiteRootForSubsite.WebUrl + "/" + SubsiteName);
@@ -634,11 +631,9 @@ namespace DradeVo.Pages
             try
             {
                 //convert from base64
-                TBC.Shared.TBCSchema ts = TBC.Shared.Helpers.ReadFromBase64Data<TBC.Shared.TBCSchema>(customSchema);
-
                 // This is assigned only after decoding succeeds. A failed parse leaves the
                 // previous schema in _config untouched.
-                _config.ThisSchema = ts;
+                _config.ThisSchema = TBC.Shared.Helpers.ReadFromBase64Data<TBC.Shared.TBCSchema>(customSchema);
 
             }
             catch(Exception ex)
