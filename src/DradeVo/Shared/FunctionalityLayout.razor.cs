@@ -72,8 +72,7 @@ namespace DradeVo.Shared
             builder.CloseElement(); // collapse
             builder.CloseElement(); // container
             builder.CloseElement(); // nav
-            // Whitespace markup keeps the rendered spacing between the nav and the header content
-            // the same as in the original layout markup.
+            // Whitespace markup keeps the rendered spacing between the nav and the header content.
             builder.AddMarkupContent(19, "\n            ");
 
             OpenWithClass(builder, 20, "div", "container aa-header-content text-left text-white");
